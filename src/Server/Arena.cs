@@ -85,6 +85,7 @@ namespace BattleBots
 			body.Tags.Add ("scanning", false);
 			body.Tags.Add ("scanangle", 0.0f);
 			body.Tags.Add ("shooting", false);
+			body.Tags.Add ("shootoffset", 0.0f);
 			body.Tags.Add ("timer", 0.0f);
 			body.Tags.Add ("throttle", 0.0f);
 			
@@ -127,6 +128,8 @@ namespace BattleBots
 			body.Tags ["health"] = 100.0f;
 			
 			this.Robots [body.ID].Speed = 0.0f;
+			
+			this.Robots [body.ID].Initialize ();
 		}
 		
 		/// <summary>
@@ -205,7 +208,8 @@ namespace BattleBots
 				);
 				
 				// Subtract off the past time
-				robot.CooldownTimer = (float)body.Tags ["timer"] - (60.0f / this.updatesPerSecond) * this.speedRatio;
+				body.Tags ["timer"] = (float)body.Tags ["timer"] - (60.0f / this.updatesPerSecond) * this.speedRatio;
+				robot.CooldownTimer = (float)body.Tags ["timer"];
 			}
 			
 			// Step the objects
@@ -281,6 +285,7 @@ namespace BattleBots
 		/// </summary>
 		public void Stop ()
 		{
+			this.m_Timer.Dispose ();
 			this.m_Manager.Stop ();
 		}
 

@@ -116,6 +116,7 @@ namespace BattleBots
 			}
 			
 			// Activate shooting
+			body.Tags ["shootoffset"] = e.Offset;
 			body.Tags ["shooting"] = true;
 			// Shooting is done in the main loop
 		}

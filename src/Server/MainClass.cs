@@ -4,6 +4,7 @@ using Physics2DDotNet.PhysicsLogics;
 using Physics2DDotNet.Solvers;
 using Physics2DDotNet.Detectors;
 using System;
+using BattleBots;
 
 namespace Server
 {
@@ -11,7 +12,11 @@ namespace Server
 	{
 		public static void Main (string[] args)
 		{
-			Console.WriteLine ("Hello World!");
+			// Runs until the program is ended: the arena's timer keeps it alive
+			Arena arena = new Arena ();
+			arena.AddRobot (new TestRobot ());
+			arena.AddRobot (new TestRobot ());
+			arena.Start ();
 		}
 	}
 }
