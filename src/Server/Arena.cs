@@ -258,7 +258,7 @@ namespace BattleBots
 						// Calculate angle between objects
                         float fAngle = (float)Math.Atan2 ((double)difference.X, (double)difference.Y);
 						
-                        inter_angle [i] = fAngle - angle;
+                        inter_angle [i] = (float)Math.IEEERemainder (fAngle - angle, 2 * Math.PI);
 						
 						// Calculate the distance
 						inter_dist [i] = difference.Magnitude;
@@ -310,7 +310,7 @@ namespace BattleBots
 			Body body1 = e.Contact.Body1;
 			Body body2 = e.Contact.Body2;
 			
-			Console.WriteLine ("Hit " + this.Robots [body1.ID].Name + " " + body1.ID + " " + body2.ID);
+			Console.WriteLine ("Hit " + this.Robots [((Body)sender).ID].Name + " " + body1.ID + " " + body2.ID);
 			
 			if ((byte)body1.Tags ["type"] == 1)
 				this.RobotCollision (body1, body2);

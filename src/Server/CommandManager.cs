@@ -202,7 +202,7 @@ namespace BattleBots
 				Body RobotBody = this.Engine.Bodies[i];
 				
 				// Check if containted in the scanning circle
-				if(Scan.Contains(RobotBody.State.Position.Linear) != ContainmentType.Intersects)
+				if(Scan.Contains(RobotBody.State.Position.Linear) == ContainmentType.Disjoint)
 					continue;
 								
 				Vector2D distance = RobotBody.State.Position.Linear - body.State.Position.Linear;
@@ -212,7 +212,7 @@ namespace BattleBots
                 if (Math.Abs(AngleBetween - (2 * MathHelper.Pi)) < 1e-6)
 					AngleBetween = 0;
 				
-				if(Math.Abs(AngleBetween - OffsetAngle) > (angle / 2))
+				if(Math.Abs(Math.IEEERemainder(AngleBetween - OffsetAngle, 2 * MathHelper.Pi)) > (angle / 2))
 				{
 					// Outside of scan angle
 					continue;

@@ -91,7 +91,7 @@ namespace AdvanceMath.Geometry2D
 	public enum ContainmentType
 	{
 		Disjoint,
-		Intersects
+		Contains
 	}
 	
 	/// <summary>
@@ -109,11 +109,11 @@ namespace AdvanceMath.Geometry2D
 		}
 		
 		/// <summary>
-		/// Intersects for a point within the radius, Disjoint for one outside it
+		/// Contains for a point within the radius, Disjoint for one outside it
 		/// </summary>
 		public ContainmentType Contains (Vector2D point)
 		{
-			return (point - this.m_Center).Magnitude <= this.m_Radius ? ContainmentType.Intersects : ContainmentType.Disjoint;
+			return (point - this.m_Center).Magnitude <= this.m_Radius ? ContainmentType.Contains : ContainmentType.Disjoint;
 		}
 	}
 }

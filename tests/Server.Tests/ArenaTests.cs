@@ -99,12 +99,13 @@ namespace BattleBots.Tests
 		}
 		
 		[Theory]
-		[InlineData (0, 100, true)]
-		[InlineData (100, 0, false)]
-		[InlineData (0, 2000, false)]
-		public void ScanReportsARobotInTheArcAndInRange (float x, float y, bool found)
+		[InlineData (0, 0, 100, true)]
+		[InlineData (0, 100, 0, false)]
+		[InlineData (0, 0, 2000, false)]
+		[InlineData (270, -100, 0, true)]
+		public void ScanReportsARobotInTheArcAndInRange (float turret, float x, float y, bool found)
 		{
-			Bot scanner = new Bot { OnStep = b => b.Scan (10) }, target = new Bot ();
+			Bot scanner = new Bot { OnStep = b => { b.TurnTurret (turret); b.Scan (10); } }, target = new Bot ();
 			int targetId = -1;
 			Run (ArenaWith (scanner, target), e => {
 				Place (BodyOf (e, scanner), 0, 0);
@@ -116,6 +117,7 @@ namespace BattleBots.Tests
 			if (found) {
 				Assert.Equal (new[] { targetId }, scanner.ScanIds);
 				Assert.Equal (100, scanner.ScanDistances [0], 2);
+				Assert.Equal (0, scanner.ScanAngles [0], 3);
 			} else {
 				Assert.Empty (scanner.ScanIds);
 			}

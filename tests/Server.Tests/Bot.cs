@@ -31,6 +31,7 @@ namespace BattleBots.Tests
 		public int Steps;
 		public int Scans;
 		public int[] ScanIds;
+		public float[] ScanAngles;
 		public float[] ScanDistances;
 		public Action<Bot> OnStep = bot => { };
 		
@@ -42,6 +43,7 @@ namespace BattleBots.Tests
 		public void OnScanComplete (int[] id, float[] angle, float[] distance, float[] direction, float[] speed)
 		{
 			this.ScanIds = id;
+			this.ScanAngles = angle;
 			this.ScanDistances = distance;
 			this.Scans++;
 		}
