@@ -253,10 +253,10 @@ namespace BattleBots
 						
 						inter_id [i] = ids [i];
 						
-						Vector2D difference = (Vector2D)this.engine.Bodies [inter_id [i]].State.Position.Linear - body.State.Position.Linear;
+						Vector2D difference = this.engine.Bodies [inter_id [i]].State.Position.Linear - body.State.Position.Linear;
 						
 						// Calculate angle between objects
-                        float fAngle = (float)Math.Atan2 ((double)difference.X, (double)difference.Y);
+                        float fAngle = (float)Math.Atan2 (difference.X, difference.Y);
 						
                         inter_angle [i] = (float)Math.IEEERemainder (fAngle - angle, 2 * Math.PI);
 						

@@ -76,7 +76,7 @@ namespace BattleBots
 			}
 			
 			// Set the scan angle
-			body.Tags ["scanangle"] = (float)e.Angle;
+			body.Tags ["scanangle"] = e.Angle;
 			// Start the scan
 			body.Tags ["scanning"] = true;
 			// Set the output to an (int[])[] for each object within the angle
@@ -190,7 +190,7 @@ namespace BattleBots
 		private int[] CalculateScan (Body body, float angle)
 		{
             float OffsetAngle = (float)body.Tags["turret"] + body.State.Position.Angular;
-            float ScanRadius = 500.0f / ((angle / 2) * (float)Math.PI);
+            float ScanRadius = 500.0f / ((angle / 2) * MathHelper.Pi);
 
             AdvanceMath.Geometry2D.BoundingCircle Scan = new BoundingCircle(body.State.Position.Linear,ScanRadius);
             List<int> RobotsInScan = new List<int>();
